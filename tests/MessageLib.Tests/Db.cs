@@ -13,7 +13,7 @@ namespace MessageLib.Tests {
     // inside a request whose session holds UserID 1.
     public abstract class Db {
         protected Db() {
-            Run("drop schema public cascade\ncreate schema public");
+            Run("drop schema public cascade\ncreate schema public\ndelete from System_UserRight");
             Run(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema.sql")));
             Run("insert into System_Users (UserID, UserName) values (1, 'Wang')\ninsert into System_Users (UserID, UserName) values (2, 'Li')");
             HttpContext context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
@@ -26,6 +26,11 @@ namespace MessageLib.Tests {
         protected static void Run(string SqlCode) {
             ReturnCode result = DataSource.Execute(SqlCode, null);
             Assert.True(result.Code > 0, result.Summary);
+        }
+
+        // The rows' values of the given columns: "a|b,c|d".
+        protected static string Join(DataTable table, params string[] columns) {
+            return string.Join(",", Array.ConvertAll(table.Select(), row => string.Join("|", Array.ConvertAll(columns, c => row[c]))));
         }
 
         protected static DataTable Query(string SqlCode) {

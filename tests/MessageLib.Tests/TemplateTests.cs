@@ -1,5 +1,5 @@
-using System;
 using System.Data;
+using COSystemLib;
 using MessageLib.MessageTemplate;
 using Xunit;
 
@@ -30,7 +30,38 @@ namespace MessageLib.Tests {
 
             edit.DeleteTemplate("1");
             Assert.Empty(edit.GetTemplate("1").Rows);
-            Assert.Equal("0,2", string.Join(",", Array.ConvertAll(Query("select MessageTemplate from System_Action order by 1").Select(), r => r[0])));
+            Assert.Equal("0,2", Join(Query("select MessageTemplate from System_Action order by 1"), "MessageTemplate"));
+        }
+
+        [Fact]
+        public void PickersListTypesTemplatesAndBatches() {
+            Run("insert into CRM_TemplateType (TemplateTypeName) values ('Notice')\ninsert into CRM_TemplateType (TemplateTypeName) values ('Bill')\n" +
+                "insert into CRM_Template (TemplateType, TemplateName, ExpireDate) values (2, 'Live', '2099-01-01')\n" +
+                "insert into CRM_Template (TemplateType, TemplateName, ExpireDate) values (1, 'Old', '2000-01-01')\n" +
+                "insert into CRM_Template (TemplateType, TemplateName, ExpireDate, IsFinacial) values (1, 'Money', '2099-01-01', 1)\n" +
+                "insert into CRM_Batch (BatchName, ExpireDate) values ('Spring', '2000-01-01')\n" +
+                "insert into CRM_Batch (BatchName, ExpireDate) values ('Summer', '2099-01-01')");
+            MessageHelp help = new MessageHelp();
+            Assert.Equal("1|Notice,2|Bill", Join(help.GetTemplateTypeWithAll(), "Value", "Label"));
+            Assert.Equal("2|Old,1|Live", Join(help.GetTemplateWithAll(), "Value", "Label"));
+            Assert.Equal("Live", Join(help.GetTemplateWithNoExpire(), "Label"));
+            Assert.Equal("Old", Join(help.GetTemplates("1"), "Label"));
+            Assert.Equal("Old,Live", Join(help.GetTemplates(""), "Label"));
+            Assert.Equal("1|Spring,2|Summer", Join(help.GetBatchWithAll(), "Value", "Label"));
+            Assert.Equal("Summer", Join(help.GetBatchWithNoExpire(), "Label"));
+
+            help.SaveGroup("Owners", "a.Name='Li'", "1");
+            Assert.Equal("Owners|a.Name=§Li§|1", Join(Query("select * from CRM_GroupSet"), "GroupName", "QueryCondition", "OperatorCode"));
+        }
+
+        [Fact]
+        public void TemplatesByProcedure() {
+            Run("insert into CRM_Template (TemplateType, TemplateName) values (1, 'A')\ninsert into CRM_Template (TemplateType, TemplateName) values (2, 'B')\n" +
+                "insert into CRM_Template (TemplateType, TemplateName, IsFinacial) values (1, 'F', 1)");
+            ParameterList paramList = new ParameterList();
+            Assert.Equal("B,A", Join(new TemplateOperate().Query(paramList), "TemplateName"));
+            paramList.addParameter("@TemplateType", SqlDbType.Int, 0, 2);
+            Assert.Equal("B", Join(new TemplateOperate().Query(paramList), "TemplateName"));
         }
     }
 }
