@@ -41,8 +41,11 @@ namespace COSystemLib {
             ParameterList procParams = new ParameterList();
             procParams.addParameter("@Name", SqlDbType.VarChar, 128, ProcName);
             ReturnCode result = Query("select Body from COSystem_Procedure where Name = @Name", procParams, proc);
-            if (result.Code <= 0 || proc.Rows.Count == 0) {
-                return result.Code <= 0 ? result : new ReturnCode(-1, "Could not find stored procedure '" + ProcName + "'.");
+            if (result.Code > 0 && proc.Rows.Count == 0) {
+                result = new ReturnCode(-1, "Could not find stored procedure '" + ProcName + "'.");
+            }
+            if (result.Code <= 0) {
+                return result;
             }
             string body = proc.Rows[0][0].ToString();
             procParams = new ParameterList();
