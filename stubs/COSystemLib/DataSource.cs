@@ -20,6 +20,9 @@ namespace COSystemLib {
     public class ParameterList : Dictionary<string, object> {
         public ParameterList() : base(StringComparer.OrdinalIgnoreCase) { }
 
+        // A copy of paramList (none: empty), for a run that adds its own values.
+        public ParameterList(ParameterList paramList) : base(paramList ?? new ParameterList(), StringComparer.OrdinalIgnoreCase) { }
+
         // Type and Size are not sent: PostgreSQL takes each parameter's type from where it is used.
         public void addParameter(string Name, SqlDbType Type, int Size, object Value) {
             this[Name.TrimStart('@')] = Value;
@@ -48,13 +51,10 @@ namespace COSystemLib {
                 return result;
             }
             string body = proc.Rows[0][0].ToString();
-            procParams = new ParameterList();
+            procParams = new ParameterList(paramList);
             foreach (Match m in Regex.Matches(body, @"@(\w+)")) {
-                procParams[m.Groups[1].Value] = null;
-            }
-            if (paramList != null) {
-                foreach (KeyValuePair<string, object> p in paramList) {
-                    procParams[p.Key] = p.Value;
+                if (!procParams.ContainsKey(m.Groups[1].Value)) {
+                    procParams[m.Groups[1].Value] = null;
                 }
             }
             return PgSql.Run(body, procParams, table);

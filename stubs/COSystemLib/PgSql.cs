@@ -15,12 +15,7 @@ namespace COSystemLib.Ado {
 
         // Runs a T-SQL batch in one transaction; the last statement's rows go into table.
         public static ReturnCode Run(string SqlCode, ParameterList paramList, DataTable table) {
-            ParameterList values = new ParameterList();
-            if (paramList != null) {
-                foreach (KeyValuePair<string, object> p in paramList) {
-                    values[p.Key] = p.Value;
-                }
-            }
+            ParameterList values = new ParameterList(paramList);
             try {
                 using (NpgsqlConnection conn = new NpgsqlConnection(Environment.GetEnvironmentVariable("COSYSTEM_DB"))) {
                     conn.Open();
