@@ -89,7 +89,7 @@ namespace MessageLib {
             dt.BeginLoadData();
             foreach (DataRow dr in source.Rows)
             {
-                int lastValueKey = string.Concat(dr.ItemArray).GetHashCode();
+                string lastValueKey = string.Concat(System.Array.ConvertAll(dr.ItemArray, v => v.ToString().Length + ":" + v));
                 if (lastHash.Contains(lastValueKey))
                     continue;
                 else{

@@ -74,7 +74,7 @@ namespace MessageLib.Tests {
         [Fact]
         public void BulkMessagesFromASheet() {
             string path = Sheet("bulk.xlsx");
-            Assert.Equal("13900000001|Dear Li, you owe 20,13900000002|Hi [Nickname]",
+            Assert.Equal("13900000001|Dear Li, you owe 20,13900000002|Hi [Nickname],13900000003|Hi,13900000003|Hi",
                 Join(new ProcessMessageFromExcel().ProcessMessage(Path.GetTempPath(), "bulk.xlsx"), "Mobile", "Message"));
             Assert.False(File.Exists(path));
         }
