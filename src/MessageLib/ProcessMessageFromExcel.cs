@@ -84,20 +84,17 @@ namespace MessageLib {
         {
             //返回的数据
             DataTable dt = source.Clone();
-            object[] lastValue = null;
-            Hashtable lastHash = new Hashtable();
+            Hashtable keptRows = new Hashtable();
             dt.BeginLoadData();
             foreach (DataRow dr in source.Rows)
             {
-                string lastValueKey = string.Concat(System.Array.ConvertAll(dr.ItemArray, v => v.ToString().Length + ":" + v));
-                if (lastHash.Contains(lastValueKey))
+                string rowKey = string.Concat(Array.ConvertAll(dr.ItemArray, v => v.ToString().Length + ":" + v));
+                if (keptRows.Contains(rowKey))
                     continue;
                 else{
-                lastHash.Add(lastValueKey, lastValueKey);}
+                keptRows.Add(rowKey, rowKey);}
 
-                lastValue = new object[source.Columns.Count];
-                System.Array.Copy(dr.ItemArray, lastValue, source.Columns.Count);
-                dt.LoadDataRow(lastValue, true);
+                dt.LoadDataRow(dr.ItemArray, true);
             }
             dt.EndLoadData();
             return dt;
