@@ -44,7 +44,7 @@ commit tran";
             paramList.addParameter("@MessageContent", SqlDbType.VarChar, 1000, MessageContent);
             paramList.addParameter("@BusinessID", SqlDbType.BigInt, 0, BusinessID);
             paramList.addParameter("@BusinessType", SqlDbType.Int, 0, BusinessType);
-            paramList.addParameter("@UserID", SqlDbType.BigInt, 0, PublicFuction.CNullToInt64(UserID));
+            paramList.addParameter("@UserID", SqlDbType.BigInt, 0, UserID);
             tmpReturnCode = DataSource.Execute(SqlCode, paramList);
             if (tmpReturnCode.Code <= 0)
             {
